@@ -32,15 +32,9 @@ namespace UnityEngine
     public class Object
     {
         /// <summary>
-        /// Runs the object's OnDestroy, and that of every component of a destroyed GameObject.
+        /// Runs the object's OnDestroy, as the engine does when it destroys a component.
         /// </summary>
-        public static void Destroy(Object obj)
-        {
-            if (obj is GameObject go)
-                foreach (Component c in go.components) Destroy(c);
-            else
-                obj.Send("OnDestroy");
-        }
+        public static void Destroy(Object obj) => obj.Send("OnDestroy");
 
         internal void Send(string message) =>
             GetType().GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(this, null);
@@ -49,7 +43,8 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         public readonly Transform transform = new Transform();
-        internal readonly List<Component> components = new List<Component>();
+        private readonly List<Component> components = new List<Component>();
+
         public GameObject(string name)
         {
         }
