@@ -24,7 +24,7 @@ namespace GrandMarketLock
         internal static ConfigEntry<int> ConfigSchema;
 
         private Harmony _harmony;
-        private static float _lastMessage;
+        private static float _lastMessageTime;
 
         private void Awake()
         {
@@ -95,9 +95,9 @@ namespace GrandMarketLock
         internal static bool BlockInteract(Component c, Humanoid user = null)
         {
             if (!Inside(c)) return false;
-            if (user != null && user == Player.m_localPlayer && Time.time - _lastMessage > 1f)
+            if (user != null && user == Player.m_localPlayer && Time.time - _lastMessageTime > 1f)
             {
-                _lastMessage = Time.time;
+                _lastMessageTime = Time.time;
                 user.Message(MessageHud.MessageType.Center, DeniedMessage.Value);
             }
             return true;
